@@ -580,7 +580,7 @@ namespace Allegory
                 // level up.
                 drawBGBitmap(spriteBatch, oldLevelAlpha, ImageManager.LevelBitmap[level - 1]);
             }
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             spriteBatch.Draw(ImageManager.BlankTexture, playfieldArea, ImageManager.playFieldColor);
             // While the banner runs, the green channel of the level text is tied to the counter,
             // giving a flash.
@@ -598,7 +598,7 @@ namespace Allegory
                 {
                     // Popups fade as AlphaCounter falls, and the green tint goes with it.
                     byte tempG = (byte)(170 + tempStr.AlphaCounter * 4);
-                    spriteBatch.DrawString(FontManager.Font1, tempStr.Message, tempStr.Position, new Color(255, tempG, 0, tempStr.AlphaCounter));
+                    spriteBatch.DrawString(FontManager.Font1, tempStr.Message, tempStr.Position, new Color(255, (int)tempG, 0, tempStr.AlphaCounter));
                 }
             }
             // targetScale pulses from 0.6 to 1.0 twice per cycle. With 90 frames, frame 22 of each
@@ -638,7 +638,7 @@ namespace Allegory
                         float temp = 1.0f - ((float)enemy.FrameCounter / (float)newEnemyFrames[level]);
                         byte tempAlpha = (byte)(255.0f * temp);
                         spriteBatch.Draw(ImageManager.getEnemyBitmap(enemy.Level), new Vector2(enemy.Position.X + ImageManager.getEnemyBitmap(enemy.Level).Width / 2,
-                            enemy.Position.Y + ImageManager.getEnemyBitmap(enemy.Level).Height / 2), null, (slowDownFrameCounter > 0) ? new Color(190, 20, 50, tempAlpha) : new Color(enemy.Color, tempAlpha), enemy.Spin - ((float)frameCounter / (float)levelFrames[level]) * MathHelper.Pi * 3.0f,
+                            enemy.Position.Y + ImageManager.getEnemyBitmap(enemy.Level).Height / 2), null, (slowDownFrameCounter > 0) ? new Color(190, 20, 50, (int)tempAlpha) : new Color(enemy.Color, tempAlpha), enemy.Spin - ((float)frameCounter / (float)levelFrames[level]) * MathHelper.Pi * 3.0f,
                             new Vector2(ImageManager.getEnemyBitmap(enemy.Level).Width / 2, ImageManager.getEnemyBitmap(enemy.Level).Height / 2), temp, SpriteEffects.None, 0);
                     }
                 }
@@ -1287,19 +1287,15 @@ namespace Allegory
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             // Needs setGeometry to have run, because vertexDeclaration and basicEffect are created
             // there.
-            spriteBatch.GraphicsDevice.VertexDeclaration = vertexDeclaration;
-            basicEffect.Begin();
             foreach (var pass in basicEffect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 // 40 indices give 20 lines. The first 16 pair up vertices 0-1 … 14-15. The rest
                 // trace the rectangles of the target (0,2,6,4), of the old target (8,10,14,12) and
                 // of the next target (1,3,7,5).
                 int[] indices = new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 0, 2, 2, 6, 6, 4, 4, 0, 8, 10, 10, 14, 14, 12, 12, 8, 1, 3, 3, 7, 7, 5, 5, 1 };
                 spriteBatch.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionColor>(PrimitiveType.LineList, pointList, 0, pointList.Length, indices, 0, indices.Length / 2);
-                pass.End();
             }
-            basicEffect.End();
         }
 
         /// <summary>
@@ -1650,23 +1646,20 @@ namespace Allegory
         {
             // Immediate mode with saved state, so the effect pass started below applies to this
             // one draw.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             ImageManager.BgEffect.CurrentTechnique = ImageManager.BgEffect.Techniques["bgTechnique"];
             // The counter is scaled from 0.025..0.285 to about 0.04..0.45.
             ImageManager.BgEffect.Parameters["counter"].SetValue(shaderCounter * MathHelper.PiOver2);
             ImageManager.BgEffect.Parameters["alpha"].SetValue(alphaValue);
-            ImageManager.BgEffect.Begin();
 
             // Begin the first pass
-            ImageManager.BgEffect.CurrentTechnique.Passes[0].Begin();
+            ImageManager.BgEffect.CurrentTechnique.Passes[0].Apply();
 
             // Draw the spriteBatch
             spriteBatch.Draw(bitmap, new Rectangle(0, 0, 1280, 720), Color.White);
 
             // End the first pass
-            ImageManager.BgEffect.CurrentTechnique.Passes[0].End();
 
-            ImageManager.BgEffect.End();
             spriteBatch.End();
         }
 
@@ -1677,11 +1670,11 @@ namespace Allegory
         {
             // Must be called before the first Draw that uses drawLines, because these objects are
             // only created here.
-            vertexDeclaration = new VertexDeclaration(ScreenManager.SpriteBatch.GraphicsDevice,
-                VertexPositionColor.VertexElements);
-            basicEffect = new BasicEffect(ScreenManager.SpriteBatch.GraphicsDevice, null);
+            vertexDeclaration = new VertexDeclaration(
+                VertexPositionColor.VertexDeclaration.GetVertexElements());
+            basicEffect = new BasicEffect(ScreenManager.SpriteBatch.GraphicsDevice);
             basicEffect.VertexColorEnabled = true;
-            vertexBuffer = new VertexBuffer(ScreenManager.SpriteBatch.GraphicsDevice, VertexPositionColor.SizeInBytes * pointList.Length, BufferUsage.None);
+            vertexBuffer = new VertexBuffer(ScreenManager.SpriteBatch.GraphicsDevice, typeof(VertexPositionColor), pointList.Length, BufferUsage.None);
         }
     }
 }

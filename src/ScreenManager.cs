@@ -315,7 +315,7 @@ namespace Allegory
 
             spriteBatch.Draw(ImageManager.BlankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color(0, 0, 0, (int)(byte)alpha));
 
             spriteBatch.End();
         }

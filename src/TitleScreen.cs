@@ -259,18 +259,15 @@ namespace Allegory
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             spriteBatch.GraphicsDevice.Clear(ImageManager.titleBGColor);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             // The background is drawn in its own batch with the shader applied, before the main
             // batch. Everything drawn later lands on top of it.
             ImageManager.BgEffect.CurrentTechnique = ImageManager.BgEffect.Techniques["bgTechnique"];
             ImageManager.BgEffect.Parameters["counter"].SetValue(shaderCounter);
             ImageManager.BgEffect.Parameters["alpha"].SetValue(TITLE_BG_ALPHA);
-            ImageManager.BgEffect.Begin();
-            ImageManager.BgEffect.CurrentTechnique.Passes[0].Begin();
+            ImageManager.BgEffect.CurrentTechnique.Passes[0].Apply();
             // Covers a fixed 1280x720 target, whatever the safe area is.
             spriteBatch.Draw(ImageManager.TitleBitmap, new Rectangle(0, 0, 1280, 720), Color.White);
-            ImageManager.BgEffect.CurrentTechnique.Passes[0].End();
-            ImageManager.BgEffect.End();
             spriteBatch.End();
 
             //main sprite batch

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Allegory.Tests
+{
+    /// <summary>
+    /// Runs the real game, stepping a script from inside it once a frame as a player would play:
+    /// each number the script yields is how many frames pass before its next step.
+    /// </summary>
+    class GameRun : GameComponent
+    {
+        readonly IEnumerator<int> script;
+        int wait;
+
+        /// <summary>
+        /// True once the script has run to its end; the game then exits.
+        /// </summary>
+        public bool Finished;
+
+        GameRun(Game game, IEnumerable<int> script)
+            : base(game)
+        {
+            this.script = script.GetEnumerator();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (wait > 0)
+            {
+                wait--;
+            }
+            else if (script.MoveNext())
+            {
+                wait = script.Current;
+            }
+            else
+            {
+                Finished = true;
+                Game.Exit();
+            }
+        }
+
+        /// <summary>
+        /// Starts the game on the storage folder given and plays the script to its end, or until
+        /// the game ends; true when the script ran to its end.
+        /// </summary>
+        public static bool Play(string storage, Func<Allegory, IEnumerable<int>> script)
+        {
+            StorageDevice.Folder = storage;
+            using (Allegory game = new Allegory())
+            {
+                game.IsFixedTimeStep = false;
+                GameRun run = new GameRun(game, script(game));
+                game.Components.Add(run);
+                game.Run();
+                return run.Finished;
+            }
+        }
+
+        public static string NewStorage()
+        {
+            return Path.Combine(Path.GetTempPath(), "allegory-tests", Guid.NewGuid().ToString());
+        }
+
+        public static GameScreen[] Screens(Game game)
+        {
+            return game.Components.OfType<ScreenManager>().Single().GetScreens();
+        }
+
+        public static GameScreen Top(Game game)
+        {
+            return Screens(game).Last();
+        }
+
+        /// <summary>
+        /// Waits until the title screen is up and has the focus.
+        /// </summary>
+        public static IEnumerable<int> UntilTitle(Game game)
+        {
+            while (!game.Components.OfType<ScreenManager>().Any() || !(Top(game) is TitleScreen) || Top(game).ScreenState != ScreenState.Active)
+                yield return 0;
+        }
+
+        /// <summary>
+        /// Waits until the screen on top is active.
+        /// </summary>
+        public static IEnumerable<int> Settle(Game game)
+        {
+            yield return 1;
+            while (Top(game).ScreenState != ScreenState.Active || Screens(game).Any(s => s.IsExiting))
+                yield return 0;
+        }
+
+        /// <summary>
+        /// Presses a button on the stand-in controller and lets it go.
+        /// </summary>
+        public static IEnumerable<int> Press(Buttons button)
+        {
+            VirtualController.Hold(button, true);
+            yield return 2;
+            VirtualController.Hold(button, false);
+            yield return 2;
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)FieldOf(target is Type ? (Type)target : target.GetType(), name).GetValue(target is Type ? null : target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            FieldOf(target.GetType(), name).SetValue(target, value);
+        }
+
+        static FieldInfo FieldOf(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return field;
+            }
+            throw new MissingFieldException(name);
+        }
+    }
+}
