@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Xna.Framework.GamerServices, which the Xbox 360 gave the game and
 // MonoGame lacks. Only the members the game calls: the game runs as a trial that is never
 // bought, nobody is signed in, the storage selector hands out the folder StorageDevice stands
-// for, and the on-screen keyboard reads one line from standard input.
+// for, the on-screen keyboard reads one line from standard input, and the component plugs in
+// the stand-in controller (Controller.cs).
 using System;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework.Input;

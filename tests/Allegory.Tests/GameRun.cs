@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
@@ -57,13 +59,26 @@ namespace Allegory.Tests
         public static bool Play(string storage, Func<Allegory, IEnumerable<int>> script)
         {
             StorageDevice.Folder = storage;
-            using (Allegory game = new Allegory())
+            try
             {
-                game.IsFixedTimeStep = false;
-                GameRun run = new GameRun(game, script(game));
-                game.Components.Add(run);
-                game.Run();
-                return run.Finished;
+                using (Allegory game = new Allegory())
+                {
+                    game.IsFixedTimeStep = false;
+                    GameRun run = new GameRun(game, script(game));
+                    game.Components.Add(run);
+                    game.Run();
+                    return run.Finished;
+                }
+            }
+            finally
+            {
+                // MonoGame deletes the game's GL context in the next game's loop, after SDL has
+                // been shut down and started again, which crashes, and it shuts OpenAL down
+                // without marking it so; one test game after another in this process leaves the
+                // context undeleted and has the next game start OpenAL again.
+                Field<List<IntPtr>>(typeof(GraphicsDevice), "_disposeContexts").Clear();
+                FieldInfo sound = FieldOf(typeof(SoundEffect), "_systemState");
+                sound.SetValue(null, Enum.ToObject(sound.FieldType, 0));
             }
         }
 
