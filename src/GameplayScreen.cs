@@ -580,7 +580,7 @@ namespace Allegory
                 // level up.
                 drawBGBitmap(spriteBatch, oldLevelAlpha, ImageManager.LevelBitmap[level - 1]);
             }
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(ImageManager.BlankTexture, playfieldArea, ImageManager.playFieldColor);
             // While the banner runs, the green channel of the level text is tied to the counter,
             // giving a flash.

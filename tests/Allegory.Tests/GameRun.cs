@@ -117,6 +117,21 @@ namespace Allegory.Tests
         }
 
         /// <summary>
+        /// Starts a game from the title screen in the game mode the menu opens on, and waits
+        /// until its intro is over.
+        /// </summary>
+        public static IEnumerable<int> StartGame(Game game)
+        {
+            foreach (int frames in UntilTitle(game)) yield return frames;
+            foreach (int frames in Press(Buttons.A)) yield return frames;
+            foreach (int frames in Settle(game)) yield return frames;
+            foreach (int frames in Press(Buttons.A)) yield return frames;
+            foreach (int frames in Settle(game)) yield return frames;
+            while (Field<int>(Top(game), "introFrames") > 0)
+                yield return 0;
+        }
+
+        /// <summary>
         /// Presses a button on the stand-in controller and lets it go.
         /// </summary>
         public static IEnumerable<int> Press(Buttons button)
