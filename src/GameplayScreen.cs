@@ -1644,8 +1644,7 @@ namespace Allegory
         /// </summary>
         private void drawBGBitmap(SpriteBatch spriteBatch, float alphaValue, Texture2D bitmap)
         {
-            // Immediate mode with saved state, so the effect pass started below applies to this
-            // one draw.
+            // Immediate mode, so the effect pass applied below applies to this one draw.
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
             ImageManager.BgEffect.CurrentTechnique = ImageManager.BgEffect.Techniques["bgTechnique"];
             // The counter is scaled from 0.025..0.285 to about 0.04..0.45.
@@ -1657,8 +1656,6 @@ namespace Allegory
 
             // Draw the spriteBatch
             spriteBatch.Draw(bitmap, new Rectangle(0, 0, 1280, 720), Color.White);
-
-            // End the first pass
 
             spriteBatch.End();
         }
