@@ -7,22 +7,13 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static Allegory.Tests.GameRun;
 
 namespace Allegory.Tests
 {
     public class GameplayTests
     {
         readonly string storage = GameRun.NewStorage();
-
-        static T Field<T>(object target, string name)
-        {
-            return GameRun.Field<T>(target, name);
-        }
-
-        static IEnumerable<int> Press(Buttons button)
-        {
-            return GameRun.Press(button);
-        }
 
         static GameObject[] Enemies(GameplayScreen screen, Func<GameObject, bool> which)
         {

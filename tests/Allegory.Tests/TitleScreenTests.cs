@@ -3,17 +3,13 @@ using System.Linq;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static Allegory.Tests.GameRun;
 
 namespace Allegory.Tests
 {
     public class TitleScreenTests
     {
         readonly string storage = GameRun.NewStorage();
-
-        static IEnumerable<int> Press(Buttons button)
-        {
-            return GameRun.Press(button);
-        }
 
         static IEnumerable<int> Choose(Allegory game, int entry)
         {
