@@ -53,8 +53,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description,
             string defaultText, AsyncCallback callback, object state)
         {
-            if (isVisible)
-                throw new InvalidOperationException("The Guide is already visible.");
             isVisible = true;
             Console.WriteLine(title + " " + description + " [" + defaultText + "]:");
             Task<string> task = Task.Run(() => Console.In.ReadLine());

@@ -142,6 +142,16 @@ namespace Allegory.Tests
             yield return 2;
         }
 
+        public static string[] Entries(GameScreen menu)
+        {
+            return Field<List<MenuEntry>>(menu, "menuEntries").Select(e => e.Text).ToArray();
+        }
+
+        public static Cue Music(string cue)
+        {
+            return Field<Cue>(typeof(AudioManager), cue);
+        }
+
         public static T Field<T>(object target, string name)
         {
             return (T)FieldOf(target is Type ? (Type)target : target.GetType(), name).GetValue(target is Type ? null : target);

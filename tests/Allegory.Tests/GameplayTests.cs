@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -230,8 +229,8 @@ namespace Allegory.Tests
             Assert.Equal(0, ScoreManager.newHiScoreGameMode);
             Assert.Equal(score, StorageManager.highScoreData.Score[4]);
             Assert.Equal("Alice", StorageManager.highScoreData.PlayerName[4]);
-            Assert.True(Field<Cue>(typeof(AudioManager), "titleCue").IsPlaying);
-            Assert.Null(Field<Cue>(typeof(AudioManager), "gameOverCue"));
+            Assert.True(Music("titleCue").IsPlaying);
+            Assert.Null(Music("gameOverCue"));
             yield return 10;
         }
 
@@ -259,7 +258,7 @@ namespace Allegory.Tests
             Assert.Equal(-1, StorageManager.scoreIndex);
             foreach (int frames in GameRun.Settle(game)) yield return frames;
             Assert.IsType<TitleScreen>(Assert.Single(GameRun.Screens(game)));
-            Assert.True(Field<Cue>(typeof(AudioManager), "titleCue").IsPlaying);
+            Assert.True(Music("titleCue").IsPlaying);
         }
 
         [Fact]
@@ -276,9 +275,8 @@ namespace Allegory.Tests
             foreach (int frames in Press(Buttons.Start)) yield return frames;
             foreach (int frames in GameRun.Settle(game)) yield return frames;
             OptionsMenuScreen options = Assert.IsType<OptionsMenuScreen>(GameRun.Top(game));
-            Func<string[]> entries = () => Field<List<MenuEntry>>(options, "menuEntries").Select(e => e.Text).ToArray();
             Assert.Equal(new[] { "Music Volume: 8", "FX Volume: 8", "Vibration Intensity: 5", "Shield Speed: Medium",
-                "Shield Friction: Medium", "Background FX: 5", "How to Play", "Back", "Quit" }, entries());
+                "Shield Friction: Medium", "Background FX: 5", "How to Play", "Back", "Quit" }, Entries(options));
             Vector2 still = follower.Position;
             yield return 10;
             Assert.Equal(still, follower.Position);
@@ -287,14 +285,14 @@ namespace Allegory.Tests
                 foreach (int frames in Press(Buttons.DPadDown)) yield return frames;
             foreach (int frames in Press(Buttons.A)) yield return frames;
             foreach (int frames in Press(Buttons.A)) yield return frames;
-            Assert.Equal("Shield Speed: High", entries()[3]);
+            Assert.Equal("Shield Speed: High", Entries(options)[3]);
             for (int i = 0; i < 3; i++)
                 foreach (int frames in Press(Buttons.X)) yield return frames;
             Assert.Equal(0, StorageManager.settings.shieldSpeed);
-            Assert.Equal("Shield Speed: Low", entries()[3]);
+            Assert.Equal("Shield Speed: Low", Entries(options)[3]);
             foreach (int frames in Press(Buttons.DPadDown)) yield return frames;
             foreach (int frames in Press(Buttons.A)) yield return frames;
-            Assert.Equal("Shield Friction: High", entries()[4]);
+            Assert.Equal("Shield Friction: High", Entries(options)[4]);
             foreach (int frames in Press(Buttons.DPadDown)) yield return frames;
             foreach (int frames in Press(Buttons.X)) yield return frames;
             Assert.Equal(4, StorageManager.settings.bgEffect);
@@ -324,7 +322,7 @@ namespace Allegory.Tests
             foreach (int frames in Press(Buttons.A)) yield return frames;
             foreach (int frames in GameRun.Settle(game)) yield return frames;
             Assert.IsType<TitleScreen>(Assert.Single(GameRun.Screens(game)));
-            Assert.True(Field<Cue>(typeof(AudioManager), "titleCue").IsPlaying);
+            Assert.True(Music("titleCue").IsPlaying);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -18,16 +17,6 @@ namespace Allegory.Tests
                 foreach (int frames in Press(Buttons.DPadRight)) yield return frames;
             foreach (int frames in Press(Buttons.A)) yield return frames;
             foreach (int frames in GameRun.Settle(game)) yield return frames;
-        }
-
-        static string[] Entries(GameScreen menu)
-        {
-            return GameRun.Field<List<MenuEntry>>(menu, "menuEntries").Select(e => e.Text).ToArray();
-        }
-
-        static Cue Music(string cue)
-        {
-            return GameRun.Field<Cue>(typeof(AudioManager), cue);
         }
 
         [Fact]
