@@ -120,7 +120,7 @@ namespace Allegory
         }
         public void title(string title)
         {
-            ScreenManager.DrawBorderString(FontManager.Font4, title, new Vector2(Allegory.safeArea.Center.X-FontManager.Font2.MeasureString(title).X/2, y), Color.Yellow);
+            ScreenManager.DrawBorderString(FontManager.Font4, title, new Vector2(Allegory.safeArea.Center.X-FontManager.Font4.MeasureString(title).X/2, y), Color.Yellow);
             y += (int)FontManager.Font4.MeasureString(title).Y + 13;
         }
         public void text(string text)

@@ -341,8 +341,8 @@ namespace Allegory
                 {
                     // The lines from the previous target to the current one fade as the follower
                     // closes in. At half the distance the alpha is about 127, and it reaches 0 at
-                    // the target.
-                    byte pointValueAlpha = (byte)(255.0f * (getDistance(follower.Position.X, follower.Position.Y, target.Position.X, target.Position.Y) / getDistance(oldTarget.Position.X, oldTarget.Position.Y, target.Position.X, target.Position.Y)));
+                    // the target. Farther out than the previous target it stays at 255.
+                    byte pointValueAlpha = (byte)MathHelper.Min(255.0f, 255.0f * (getDistance(follower.Position.X, follower.Position.Y, target.Position.X, target.Position.Y) / getDistance(oldTarget.Position.X, oldTarget.Position.Y, target.Position.X, target.Position.Y)));
                     for (int i = 8; i < points; i++)
                     {
                         pointList[i].Color.A = pointValueAlpha;

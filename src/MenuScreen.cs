@@ -201,9 +201,10 @@ namespace Allegory
             }
             width += ImageManager.ArrowBitmap.Width * 2 + 30;
 
-            // The box width is fixed by mode, raised to the title width if that is larger, then
-            // padded by 28. For example, a 350-wide title without value changes gives 428.
-            width = (changeValues)?420:400;
+            // The box width is fixed by mode, raised to the widest entry with its arrows or to the
+            // title width if larger, then padded by 28. For example, a 350-wide title and narrow
+            // entries without value changes give 428.
+            width = Math.Max(width, (changeValues)?420:400);
             width = (width > titleWidth) ? width : titleWidth;
             width += 28;
             // Two extra entry rows make room for the hint lines. With a 60-high title, 20-high

@@ -259,9 +259,9 @@ namespace Allegory
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             spriteBatch.GraphicsDevice.Clear(ImageManager.titleBGColor);
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-            // The background is drawn in its own batch with the shader applied, before the main
-            // batch. Everything drawn later lands on top of it.
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+            // The background is drawn in its own immediate batch, so the shader applied below
+            // applies to it, before the main batch. Everything drawn later lands on top of it.
             ImageManager.BgEffect.CurrentTechnique = ImageManager.BgEffect.Techniques["bgTechnique"];
             ImageManager.BgEffect.Parameters["counter"].SetValue(shaderCounter);
             ImageManager.BgEffect.Parameters["alpha"].SetValue(TITLE_BG_ALPHA);

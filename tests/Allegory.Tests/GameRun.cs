@@ -159,7 +159,7 @@ namespace Allegory.Tests
 
         public static void SetField(object target, string name, object value)
         {
-            FieldOf(target.GetType(), name).SetValue(target, value);
+            FieldOf(target is Type ? (Type)target : target.GetType(), name).SetValue(target is Type ? null : target, value);
         }
 
         static FieldInfo FieldOf(Type type, string name)
