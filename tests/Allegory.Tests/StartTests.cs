@@ -33,7 +33,7 @@ namespace Allegory.Tests
             Assert.Equal(3, engine.GetGlobalVariable("FXVolume"));
             Assert.Equal(6, engine.GetGlobalVariable("MusicVolume"));
             Assert.IsType<TitleScreen>(Assert.Single(GameRun.Screens(game)));
-            Assert.True(GameRun.Field<Cue>(typeof(AudioManager), "titleCue").IsPlaying);
+            Assert.True(GameRun.Music("titleCue").IsPlaying);
 
             // The background shader lays the title picture at 60%: an opaque white one lets the
             // background colour through, (122, 179, 255) giving about (202, 225, 255).
