@@ -7,9 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Allegory
-    /// <summary>
-    /// Popup screen that shows the credits page
-    /// </summary>
 {
     /// <summary>
     /// Credits popup; x and y act as a drawing cursor that title, text and text2 advance, so Draw

@@ -8,10 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 namespace Allegory
-    /// <summary>
-    /// A popup message box screen, used to display "are you sure?"
-    /// confirmation messages.
-    /// </summary>
 {
     /// <summary>
     /// Yes/no popup: select raises Accepted, cancel raises Cancelled, and either one closes it

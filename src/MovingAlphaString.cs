@@ -2,10 +2,10 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 namespace Allegory
+{
     /// <summary>
     /// Stores a string that moves up the screen while fading
     /// </summary>
-{
     class MovingAlphaString
     {
         /// <summary>

@@ -8,10 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 namespace Allegory
-    /// <summary>
-    /// A popup notice screen, used to display one or more lines of
-    /// information until the player continues.
-    /// </summary>
 {
     /// <summary>
     /// Popup that dims the screens beneath it and stays until the player presses select or cancel;

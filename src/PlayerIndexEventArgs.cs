@@ -2,9 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 
 namespace Allegory
-    /// <summary>
-    /// EventArgs child that contains a PlayerIndex
-    /// </summary>
 {
     /// <summary>
     /// Carries which player triggered a menu event, so handlers know the pad even when the screen
