@@ -27,15 +27,15 @@ namespace Allegory
             // At the last index (9) or above, this never returns true.
             if (level < (pointsPerTarget.Length-1))
             {
-                int _shipsPerLevel = 0;
+                int levelUpTargets = 0;
                 // The target is cumulative, 20 × (level + 1). For example, level 2 levels up at
                 // exactly 60 targets. The equality test means every count must be checked.
                 for (int counter = 0; counter <= level; counter++)
                 {
-                    _shipsPerLevel += TARGETS_PER_LEVEL;
+                    levelUpTargets += TARGETS_PER_LEVEL;
                 }
 
-                if (targetCounter == _shipsPerLevel)
+                if (targetCounter == levelUpTargets)
                     levelUp = true;
             }
             return levelUp;

@@ -328,33 +328,33 @@ namespace Allegory
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            int xStart = yStart;
-            float hiScorenSpacerTriangleScale = 0.2f;
+            int yPosition = yStart;
+            float hiScoreSpacerTriangleScale = 0.2f;
             int hiScoreTitleSpacing = 20;
             string hiScoreTitleFullString = "Hi Scores - " + Allegory.gameModes[hiScoresPage];
             // The centring width comes from a fixed sample title, not the real one, so the marker
             // glyphs stay put while the title text between them changes width per page.
             int hiScoreTitleSize = (int)FontManager.hiScoreTitleFont.MeasureString(hiScoreTitleFormatString).X;
-            float centeredHiScoreTitleWidth = hiScoreTitleSize + FontManager.ControllerFont.MeasureString("-").X * hiScorenSpacerTriangleScale * 2 + hiScoreTitleSpacing;
+            float centeredHiScoreTitleWidth = hiScoreTitleSize + FontManager.ControllerFont.MeasureString("-").X * hiScoreSpacerTriangleScale * 2 + hiScoreTitleSpacing;
             
             int xPosition = (int)(Allegory.safeArea.Center.X - centeredHiScoreTitleWidth / 2);
             int xHiScorePosition = xPosition;
 
-            spriteBatch.DrawString(FontManager.ControllerFont, "-", new Vector2(xPosition, xStart - 7), Color.White, 0.0f,
-                                   Vector2.Zero, hiScorenSpacerTriangleScale, SpriteEffects.None, 0f);
-            xPosition += (int)(FontManager.ControllerFont.MeasureString("-").X * hiScorenSpacerTriangleScale + hiScoreTitleSpacing/2);
+            spriteBatch.DrawString(FontManager.ControllerFont, "-", new Vector2(xPosition, yPosition - 7), Color.White, 0.0f,
+                                   Vector2.Zero, hiScoreSpacerTriangleScale, SpriteEffects.None, 0f);
+            xPosition += (int)(FontManager.ControllerFont.MeasureString("-").X * hiScoreSpacerTriangleScale + hiScoreTitleSpacing/2);
             // The title itself is centred on its own measured width, apart from the xPosition walk
             // used for the glyphs.
             spriteBatch.DrawString(FontManager.hiScoreTitleFont, hiScoreTitleFullString,
-                                   new Vector2(Allegory.safeArea.Center.X - FontManager.hiScoreTitleFont.MeasureString(hiScoreTitleFullString).X / 2, xStart), 
+                                   new Vector2(Allegory.safeArea.Center.X - FontManager.hiScoreTitleFont.MeasureString(hiScoreTitleFullString).X / 2, yPosition), 
                                    ImageManager.hiScoreTitleColor);
             xPosition += hiScoreTitleSize + hiScoreTitleSpacing / 2;
-            spriteBatch.DrawString(FontManager.ControllerFont, "*", new Vector2(xPosition, xStart - 7), Color.White, 0.0f,
-                                   Vector2.Zero, hiScorenSpacerTriangleScale, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(FontManager.ControllerFont, "*", new Vector2(xPosition, yPosition - 7), Color.White, 0.0f,
+                                   Vector2.Zero, hiScoreSpacerTriangleScale, SpriteEffects.None, 0f);
 
             xPosition = xHiScorePosition;
             // Score rows start one title-font line plus 3 pixels below the title.
-            xStart += (int)FontManager.hiScoreTitleFont.MeasureString("W").Y +3;
+            yPosition += (int)FontManager.hiScoreTitleFont.MeasureString("W").Y +3;
 
             int order = 0;
 
@@ -370,7 +370,7 @@ namespace Allegory
                                        StorageManager.highScoreData.PlayerName[i].PadRight(10, ' ').Substring(0, 10).Trim();
 
                 spriteBatch.DrawString(FontManager.hiScoreFont, hiScoreString, 
-                                       new Vector2(xPosition, xStart + (FontManager.hiScoreFont.MeasureString("W").Y + 4) * order), 
+                                       new Vector2(xPosition, yPosition + (FontManager.hiScoreFont.MeasureString("W").Y + 4) * order), 
                                        ImageManager.hiScoreColor);
 
                 // i modulo the block size gives the rank within the page. The tag shows only on
@@ -380,7 +380,7 @@ namespace Allegory
                 {
                     spriteBatch.DrawString(FontManager.hiScoreFont, newHiScoreString,
                                            new Vector2(xPosition + FontManager.hiScoreFont.MeasureString(hiScoreString).X + 5,
-                                                       xStart + (FontManager.hiScoreFont.MeasureString("W").Y + 4) * order),
+                                                       yPosition + (FontManager.hiScoreFont.MeasureString("W").Y + 4) * order),
                                            ImageManager.newHiScoreColor);
                 }
                 order++;
