@@ -30,10 +30,9 @@ namespace Allegory
         void gameModeSelected(object sender, PlayerIndexEventArgs e)
         {
             int index = 0;
-            index = 0;
             for (; index < Allegory.gameModes.Length; index++)
             {
-                if ((MenuEntry)sender == gameModeEntries[index])
+                if (sender == gameModeEntries[index])
                 {
                     StorageManager.settings.gameMode = index;
                     break;

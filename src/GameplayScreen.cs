@@ -604,7 +604,7 @@ namespace Allegory
             // targetScale pulses from 0.6 to 1.0 twice per cycle. With 90 frames, frame 22 of each
             // half gives about 0.8.
             float halfCounter = levelFrames[level] / 2.0f;
-            float halfRemain = (float)(frameCounter % halfCounter);
+            float halfRemain = frameCounter % halfCounter;
             float targetScale = MathHelper.Lerp(0.6f, 1.0f, halfRemain / halfCounter);
             // target glow on the border
             spriteBatch.Draw(ImageManager.TargetBitmap, new Vector2(target.Position.X + halfTargetWidth, target.Position.Y + halfTargetHeight), null, Color.White, 0, new Vector2(halfTargetWidth, halfTargetHeight),
@@ -1305,8 +1305,8 @@ namespace Allegory
         {
             // Maps 1280×720 screen pixels to the -1..1 range of clip space. For example, x 640
             // gives 0. Y is negated because screen Y grows downward.
-            float newX = MathHelper.Lerp(-1.0f, 1.0f, (float)x / 1280.0f);
-            float newY = MathHelper.Lerp(-1.0f, 1.0f, (float)y / 720.0f);
+            float newX = MathHelper.Lerp(-1.0f, 1.0f, x / Allegory.SCREEN_WIDTH);
+            float newY = MathHelper.Lerp(-1.0f, 1.0f, y / Allegory.SCREEN_HEIGHT);
             byte tempColValue = 130;
             return new VertexPositionColor(new Vector3(newX, -newY, 0),
                 isTarget ? new Color((byte)0, tempColValue, tempColValue) : new Color(tempColValue, (byte)0, tempColValue));
@@ -1317,8 +1317,8 @@ namespace Allegory
         /// </summary>
         private VertexPositionColor getPoint2(float x, float y, bool isTarget)
         {
-            float newX = MathHelper.Lerp(-1.0f, 1.0f, (float)x / 1280.0f);
-            float newY = MathHelper.Lerp(-1.0f, 1.0f, (float)y / 720.0f);
+            float newX = MathHelper.Lerp(-1.0f, 1.0f, x / Allegory.SCREEN_WIDTH);
+            float newY = MathHelper.Lerp(-1.0f, 1.0f, y / Allegory.SCREEN_HEIGHT);
             // The alpha is the same ratio as in Update. The playfield centre stands in as the
             // start point before the first target is reached.
             byte AValue = (byte)(255 * (getDistance(follower.Position.X, follower.Position.Y, target.Position.X, target.Position.Y) / getDistance(oldTarget == null ? playfieldArea.Center.X : oldTarget.Position.X, oldTarget == null ? playfieldArea.Center.Y : oldTarget.Position.Y, target.Position.X, target.Position.Y)));
@@ -1332,11 +1332,9 @@ namespace Allegory
         public float getDistance(float x1, float y1, float x2, float y2)
         {
             // This is the Euclidean distance. Abs is not needed for the squares but does no harm.
-            float result = 0;
-            float xDist = (float)Math.Abs(x1 - x2);
-            float yDist = (float)Math.Abs(y1 - y2);
-            result = (float)Math.Sqrt((double)(xDist * xDist + yDist * yDist));
-            return result;
+            float xDist = Math.Abs(x1 - x2);
+            float yDist = Math.Abs(y1 - y2);
+            return (float)Math.Sqrt(xDist * xDist + yDist * yDist);
         }
 
         /// <summary>
@@ -1345,7 +1343,7 @@ namespace Allegory
         public void definePoints()
         {
             float halfCounter = levelFrames[level] / 2.0f;
-            float halfRemain = (float)(frameCounter % halfCounter);
+            float halfRemain = frameCounter % halfCounter;
             // The corner inset pulses with the beat. The divisor goes from 2.8 to 3.8, so the
             // lines hug the target more at the end of each half-cycle.
             float lineDistance = MathHelper.Lerp(2.8f, 3.8f, halfRemain / halfCounter);
@@ -1655,7 +1653,7 @@ namespace Allegory
             ImageManager.BgEffect.CurrentTechnique.Passes[0].Apply();
 
             // Draw the spriteBatch
-            spriteBatch.Draw(bitmap, new Rectangle(0, 0, 1280, 720), Color.White);
+            spriteBatch.Draw(bitmap, new Rectangle(0, 0, Allegory.SCREEN_WIDTH, Allegory.SCREEN_HEIGHT), Color.White);
 
             spriteBatch.End();
         }

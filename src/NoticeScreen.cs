@@ -103,7 +103,7 @@ namespace Allegory
             top = backgroundRectangle.Bottom-35;
             string hint="continue";
             int hintWidth = (int)FontManager.menuHintFont.MeasureString(hint).X;
-            spriteBatch.DrawString(FontManager.menuHintFont, hint, new Vector2((int)(backgroundRectangle.Center.X - hintWidth / 2), top), ImageManager.hintColor);
+            spriteBatch.DrawString(FontManager.menuHintFont, hint, new Vector2(backgroundRectangle.Center.X - hintWidth / 2, top), ImageManager.hintColor);
             // Controller glyph is drawn at 35% scale, 35 pixels left of the hint and 22 pixels
             // higher.
             spriteBatch.DrawString(FontManager.ControllerFont, "'", new Vector2(backgroundRectangle.Center.X - FontManager.menuHintFont.MeasureString(hint).X / 2 - 35, top - 22), Color.White, 0, Vector2.Zero, 0.35f, SpriteEffects.None, 0);

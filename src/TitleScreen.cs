@@ -267,7 +267,7 @@ namespace Allegory
             ImageManager.BgEffect.Parameters["alpha"].SetValue(TITLE_BG_ALPHA);
             ImageManager.BgEffect.CurrentTechnique.Passes[0].Apply();
             // Covers a fixed 1280x720 target, whatever the safe area is.
-            spriteBatch.Draw(ImageManager.TitleBitmap, new Rectangle(0, 0, 1280, 720), Color.White);
+            spriteBatch.Draw(ImageManager.TitleBitmap, new Rectangle(0, 0, Allegory.SCREEN_WIDTH, Allegory.SCREEN_HEIGHT), Color.White);
             spriteBatch.End();
 
             //main sprite batch
