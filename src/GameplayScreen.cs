@@ -779,7 +779,7 @@ namespace Allegory
         }
 
         /// <summary>
-        /// check the collision between all objects of type two
+        /// check the per-pixel collision between two sprites drawn unrotated and unscaled
         /// </summary>
         private static bool IntersectPixels(Rectangle rectangleA, Color[] dataA,
                                            Rectangle rectangleB, Color[] dataB)
@@ -1384,7 +1384,7 @@ namespace Allegory
         }
 
         /// <summary>
-        /// check the collision between all objects of type one
+        /// check the per-pixel collision between two sprites drawn with a transform
         /// </summary>
         private static bool IntersectPixels(
             Matrix transformA, int widthA, int heightA, Color[] dataA,
